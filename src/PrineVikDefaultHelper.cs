@@ -4,7 +4,11 @@ using System.Runtime.InteropServices;
 
 public class PrineVikDefaultHelper : IPrineVikHelper
 {
-    const string dllName = "PrineVik-Plugin";
+#if UNITY_IOS && !UNITY_EDITOR
+    protected const string dllName = "__Internal";
+#else
+    protected const string dllName = "PrineVik-Plugin";
+#endif
 
     /// <summary>
     /// 初始化背景纹理

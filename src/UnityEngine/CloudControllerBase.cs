@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		protected GameObject lastVideoPlayerTarget = null; //上一个cloud视频播放器
 		protected int lastCloudCode = -1;
-		protected PrineVikCloudData lastCloudData = null;
+		protected PrineVikCloudData lastCloudData;
 		private void OnResponse(int cloudCode)
 		{
 			if (lastCloudCode != cloudCode)
