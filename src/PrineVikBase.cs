@@ -59,7 +59,7 @@ public class PrineVikBase : PrineVikEventBehaviour
     [HideInInspector]
     public bool requestPermission = false;
 
-    private ITricking currTracking = null;
+    private UnityEngine.ITricking currTracking = null;
 
     protected virtual void Awake()
     {
@@ -140,7 +140,7 @@ public class PrineVikBase : PrineVikEventBehaviour
                 return;
             }else
             {
-                this.currTracking = markerlessParent.GetComponent(typeof(ITricking)) as ITricking;
+                this.currTracking = markerlessParent.GetComponent(typeof(UnityEngine.ITricking)) as UnityEngine.ITricking;
             }
         }
         this.isARRunning = true;
