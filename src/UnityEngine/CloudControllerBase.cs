@@ -95,6 +95,7 @@ namespace UnityEngine
 			imageTarget.SetPath(markerName);
 
 			VideoPlayBase videoPlay = videoPlayTarget.AddComponent<VideoPlayBase>();
+			videoPlay.url = videoPath;
 
 			return imageTarget;
 		}

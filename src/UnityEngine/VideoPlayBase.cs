@@ -36,6 +36,14 @@ namespace UnityEngine
 		protected virtual void Start()
 		{
 			GetComponent<Renderer>().enabled = false;   
+
+			VoidVideoPlayerBase player = GetComponent<VoidVideoPlayerBase>();
+			if (player == null)
+				player = gameObject.AddComponent<VoidVideoPlayerBase>();
+			player.source = url;
+			player.AddEventListener(PrineVikEvent.READY, (PrineVikEvent evt) => OnPrepared());
+			player.AddEventListener(PrineVikEvent.END, (PrineVikEvent evt) => OnEnd());
+			vPlayer = player;
 		}
 
 		public virtual void SetPlayerSource(string source)

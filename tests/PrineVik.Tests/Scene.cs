@@ -28,7 +28,18 @@ public abstract class Scene : IDisposable
 		PrineVik.mMessageList.Clear();
 	}
 
-	public void Dispose() { UnityPlayer.Quit(); }
+	public void Dispose()
+	{
+		UnityPlayer.Quit();
+		Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+	}
+
+	// on the stand-in device the engine reads the app's assets (StreamingAssets) from its working folder
+	protected void Mobile(RuntimePlatform platform)
+	{
+		UnityPlayer.platform = platform;
+		Directory.SetCurrentDirectory(UnityPlayer.streamingAssetsPath);
+	}
 
 	// the engine reads the feed natively: .NET's own environment does not reach it
 	protected void Feed(params string[] frames)
