@@ -159,10 +159,12 @@ public class PrineVik
         helper.SetShapeMatchLevel(lvl);
     }
 
+    // kept alive: the engine calls it long after it is handed over
+    static NativeCallback nativeCallback = new NativeCallback(PrineVik.OnNativeMessageReceived);
     public void SetNativeCallback()
     {
 
-        IntPtr CallBack = Marshal.GetFunctionPointerForDelegate(new NativeCallback(PrineVik.OnNativeMessageReceived));
+        IntPtr CallBack = Marshal.GetFunctionPointerForDelegate(nativeCallback);
         (helper as PrineVikAndroidHelper).setNativeCallback(CallBack);
 
     }

@@ -47,8 +47,6 @@ static int targetCount;
 static int cloudUser, cloudCode = -1;
 static NativeCallback nativeCallback;
 static void *debugLog;
-static char granted[16][128];
-static int grantedCount;
 
 static const char *baseName(const char *path)
 {
@@ -287,20 +285,29 @@ void *_getNewCloudTarget(int *newTarget, int *width, int *height, int *size, int
 
 void _setNativeCallback(NativeCallback callback) { nativeCallback = callback; }
 
+/* the stand-in device keeps the permissions granted to the app in its working folder */
 void _checkPermission(const char *name, int *pass)
 {
+    FILE *f = fopen("permissions.granted", "r");
+    char line[256];
     *pass = 0;
-    for (int i = 0; i < grantedCount; i++)
-        if (strcmp(granted[i], name) == 0)
+    while (f && fgets(line, sizeof line, f))
+        if (strcmp(strtok(line, "\n"), name) == 0)
             *pass = 1;
+    if (f)
+        fclose(f);
 }
 
 void _requestPermission(const char *name)
 {
     int pass;
+    FILE *f;
     _checkPermission(name, &pass);
-    if (!pass && grantedCount < 16)
-        snprintf(granted[grantedCount++], sizeof granted[0], "%s", name);
+    if (!pass && (f = fopen("permissions.granted", "a")))
+    {
+        fprintf(f, "%s\n", name);
+        fclose(f);
+    }
     if (nativeCallback)
         nativeCallback("PERMISSION_GRANTED", name);
 }

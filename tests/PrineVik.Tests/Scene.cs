@@ -32,6 +32,7 @@ public abstract class Scene : IDisposable
 	{
 		UnityPlayer.Quit();
 		Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+		Directory.Delete(dir, true);
 	}
 
 	// on the stand-in device the engine reads the app's assets (StreamingAssets) from its working folder
