@@ -76,7 +76,7 @@ void _initLibrary(int type, int trackmax, int isMirror, float sceneScale, int fo
     mode = type;
     trackMax = trackmax;
     mirror = isMirror;
-    capturing = 0;
+    capturing = frameIndex = 0;
     lastState = -1;
 }
 

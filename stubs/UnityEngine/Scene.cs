@@ -18,6 +18,7 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public static implicit operator bool(Object o) { return o is object && !o.destroyed; }
+		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static Object Instantiate(Object original)
 		{

@@ -20,6 +20,7 @@ public class MobileTests : Scene
 		UnityPlayer.Frame();
 
 		Assert.Equal(PrineVik.EState.E_Tracking, PrineVik.GetInstance().state);
+		Assert.Equal("Unlit/YUV420", cameraObject.transform.GetChild(0).GetComponent<Renderer>().material.shader.name);
 		Assert.Equal(new[] { "Main Camera PERMISSION_GRANTED android.permission.CAMERA", "a.jpg findEvent" }, events);
 	}
 
