@@ -73,7 +73,6 @@ namespace UnityEngine
 		public Texture GetTexture(string name) { return Get<Texture>(name); }
 		public int GetInt(string name) { return Get<int>(name); }
 		public float GetFloat(string name) { return Get<float>(name); }
-		public Matrix4x4 GetMatrix(string name) { return Get<Matrix4x4>(name); }
 
 		T Get<T>(string name)
 		{
@@ -121,11 +120,8 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		public TextureFormat format { get; }
-
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
 		{
-			format = textureFormat;
 			Allocate(width, height);
 		}
 

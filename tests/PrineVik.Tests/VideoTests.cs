@@ -55,6 +55,10 @@ public class VideoTests : Scene
 		media.Play();
 		UnityPlayer.Frame();
 		Assert.True(media.isPlaying && media.isPrepared);
+		UnityPlayer.Pause(true);
+		Assert.False(media.isPlaying);
+		UnityPlayer.Pause(false);
+		Assert.True(media.isPlaying);
 		Assert.Equal((32, 24, 1f), (media.videoWidth, media.videoHeight, media.duration));
 		media.Pause();
 		media.seek = 0.1f;
