@@ -292,7 +292,7 @@ void _checkPermission(const char *name, int *pass)
     char line[256];
     *pass = 0;
     while (f && fgets(line, sizeof line, f))
-        if (strcmp(strtok(line, "\n"), name) == 0)
+        if (line[strcspn(line, "\n")] = 0, strcmp(line, name) == 0)
             *pass = 1;
     if (f)
         fclose(f);
