@@ -23,7 +23,7 @@ public class CaptureTests : Scene
 	[Fact]
 	public void EnvironmentProbeFollowsTheLightEstimateWhileTracking()
 	{
-		Feed("404040FF 1 0 - 0.3", "404040FF 1 1 a.jpg|300|200 0.7 1 0 0 0 0 1 0 0 0 0 1 0 0 0 500 1");
+		Feed("404040FF 1 0 - 0.3", SeeA);
 		Camera(b => b.useAREnvironmentProbe = true);
 		Target("a.jpg");
 		Start();

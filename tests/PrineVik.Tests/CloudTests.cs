@@ -15,7 +15,7 @@ public class CloudTests : Scene
 
 	void StartCloud(string cloudURL)
 	{
-		Feed("404040FF 1 0 - 0.5");
+		Feed(Lost);
 		Camera(b => { b.is_use_cloud = true; b.accessKey = "access"; b.secretKey = "secret"; b.privateCloud = cloudURL != null; b.cloudURL = cloudURL; });
 		cloud = new GameObject("cloud").AddComponent<Cloud>();
 		Listen(cloud, PrineVikEvent.ERROR, PrineVikEvent.PROGRESS, PrineVikEvent.COMPLETE);

@@ -5,9 +5,6 @@ using Xunit;
 
 public class ImageTargetTests : Scene
 {
-	const string Lost = "404040FF 1 0 - 0.5";
-	const string SeeA = "404040FF 1 1 a.jpg|300|200 0.7 1 0 0 0 0 1 0 0 0 0 1 0 0 0 500 1";
-
 	[Fact]
 	public void TargetInViewPlacesTheCameraShowsItsChildrenAndDispatchesFindThenLost()
 	{
@@ -19,7 +16,8 @@ public class ImageTargetTests : Scene
 		UnityPlayer.Frame();
 		Assert.False(Shown(a));
 		Texture2D picture = (Texture2D)cameraObject.transform.GetChild(0).GetComponent<Renderer>().material.mainTexture;
-		Assert.Equal((64, 64, 64, 255), (picture.GetPixels32()[0].r, picture.GetPixels32()[0].g, picture.GetPixels32()[0].b, picture.GetPixels32()[0].a));
+		Color32 pixel = picture.GetPixels32()[0];
+		Assert.Equal((64, 64, 64, 255), (pixel.r, pixel.g, pixel.b, pixel.a));
 
 		UnityPlayer.Frame();
 		Transform pose = UnityEngine.Camera.main.transform;

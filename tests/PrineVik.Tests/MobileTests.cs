@@ -4,8 +4,6 @@ using Xunit;
 
 public class MobileTests : Scene
 {
-	const string SeeA = "404040FF 1 1 a.jpg|300|200 0.7 1 0 0 0 0 1 0 0 0 0 1 0 0 0 500 1";
-
 	[Fact]
 	public void AndroidStartsTheSdkWhenTheCameraPermissionIsGranted()
 	{

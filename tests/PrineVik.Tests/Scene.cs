@@ -14,6 +14,10 @@ public abstract class Scene : IDisposable
 	[DllImport("libc")]
 	static extern int setenv(string name, string value, int overwrite);
 
+	// camera feed frames: nothing in view; target a.jpg seen from 500 above
+	protected const string Lost = "404040FF 1 0 - 0.5";
+	protected const string SeeA = "404040FF 1 1 a.jpg|300|200 0.7 1 0 0 0 0 1 0 0 0 0 1 0 0 0 500 1";
+
 	protected readonly string dir = Directory.CreateTempSubdirectory("PrineVik.Tests").FullName;
 	protected readonly List<string> events = new List<string>();
 	protected GameObject cameraObject;

@@ -9,7 +9,7 @@ public class TrackingTests : Scene
 	[Fact]
 	public void MarkerlessMovesTheParentToTheTrackedPointAndShowsItsChildrenWhileTracking()
 	{
-		Feed("404040FF 1 0 - 0.5", "404040FF 1 1 - 0.5 " + Pose + " 0 10 20 30", "404040FF 1 0 - 0.5");
+		Feed(Lost, "404040FF 1 1 - 0.5 " + Pose + " 0 10 20 30", Lost);
 		GameObject parent = GameObject.CreatePrimitive(PrimitiveType.Plane);
 		VideoPlayBase tricking = parent.AddComponent<VideoPlayBase>();
 		GameObject child = new GameObject("child");
@@ -47,7 +47,7 @@ public class TrackingTests : Scene
 	[Fact]
 	public void ExtensionPlacesFoundTargetsFromTheEngineMatrices()
 	{
-		Feed("404040FF 1 1 a.jpg,c.jpg 0.5 " + Pose + " 0 1 0 0 0 1 0 0 0 1 1 2 3", "404040FF 1 0 - 0.5");
+		Feed("404040FF 1 1 a.jpg,c.jpg 0.5 " + Pose + " 0 1 0 0 0 1 0 0 0 1 1 2 3", Lost);
 		Camera(b => b.markerType = PrineVikBase.EMarkerType.ImageExtension);
 		ImageTargetBase a = Target("a.jpg");
 		ImageTargetBase b = Target("b.jpg");

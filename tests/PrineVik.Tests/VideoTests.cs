@@ -13,8 +13,7 @@ public class VideoTests : Scene
 	[Fact]
 	public void VideoOnATargetPlaysWhileFoundAndLoops()
 	{
-		string seen = "404040FF 1 1 a.jpg|300|200 0.7 1 0 0 0 0 1 0 0 0 0 1 0 0 0 500 1";
-		Feed("404040FF 1 0 - 0.5", seen, seen, seen, "404040FF 1 0 - 0.5");
+		Feed(Lost, SeeA, SeeA, SeeA, Lost);
 		Camera();
 		ImageTargetBase a = Target("a.jpg");
 		GameObject plane = a.transform.GetChild(0).gameObject;
