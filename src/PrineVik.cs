@@ -773,9 +773,9 @@ public class PrineVik
                         int targetHeight = -1;
                         int.TryParse(tListStrArr[1], out targetWidth);
                         int.TryParse(tListStrArr[2], out targetHeight);
-                        m.Value.marker.Size = new Vector2(targetWidth, targetHeight);
                         if (string.Equals(m.Key.Trim(), markerTargetName.Trim()))
                         {
+                            m.Value.marker.Size = new Vector2(targetWidth, targetHeight);
 
                             m.Value.find = true;
                             this.isTracking = true;

@@ -98,7 +98,7 @@ public class PrineVikBase : PrineVikEventBehaviour
             }
             else
             {
-                System.Uri url = privateCloud ? new System.Uri(cloudURL) : null;
+                System.Uri url = privateCloud ? new System.Uri(cloudURL, System.UriKind.RelativeOrAbsolute) : null;
                 PrineVik.GetInstance().setUser(accessKey, secretKey, is_use_cloud, (url != null && url.IsAbsoluteUri ? url : null));
             }
         }

@@ -48,9 +48,9 @@ public static partial class PrineVikUtils
 
         Matrix4x4 view = new Matrix4x4();
 
-        view.SetRow(0, new Vector4(xaxis.x, yaxis.x, zaxis.x, -Vector3.Dot(pos, xaxis)));
-        view.SetRow(1, new Vector4(xaxis.y, yaxis.y, zaxis.y, -Vector3.Dot(pos, yaxis)));
-        view.SetRow(2, new Vector4(xaxis.z, yaxis.z, zaxis.z, -Vector3.Dot(pos, zaxis)));
+        view.SetRow(0, new Vector4(xaxis.x, xaxis.y, xaxis.z, -Vector3.Dot(pos, xaxis)));
+        view.SetRow(1, new Vector4(yaxis.x, yaxis.y, yaxis.z, -Vector3.Dot(pos, yaxis)));
+        view.SetRow(2, new Vector4(zaxis.x, zaxis.y, zaxis.z, -Vector3.Dot(pos, zaxis)));
         view.SetRow(3, new Vector4(0, 0, 0, 1));
 
         return view;
@@ -111,7 +111,7 @@ public static partial class PrineVikUtils
         {
             dataDir = "file://" + Application.streamingAssetsPath + "/";
         }
-        else if (Application.platform == RuntimePlatform.WindowsEditor)
+        else if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer)
         {
             dataDir = "file:///" + Application.streamingAssetsPath + "/";
         }

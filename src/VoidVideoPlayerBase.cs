@@ -113,7 +113,7 @@ public class VoidVideoPlayerBase : PrineVikEventBehaviour, IMediaPlayer
     }
     void Update()
     {
-        if (string.IsNullOrEmpty(_helper.GetVideoPlayURL()))
+        if (string.IsNullOrEmpty(_helper.GetVideoPlayURL()) || _helper.GetVideoPlayURL() != lastUrl)
             return;
         // 获取视频状态
         PlayerState currState = (PlayerState)_helper.GetVideoPlayStatus();

@@ -18,6 +18,10 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public static implicit operator bool(Object o) { return o is object && !o.destroyed; }
+		public static bool operator ==(Object a, Object b) { return a ? ReferenceEquals(a, b) : !b; }
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public override bool Equals(object other) { return other is Object o && this == o; }
+		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static Object Instantiate(Object original)

@@ -31,6 +31,17 @@ public class CloudTests : Scene
 	}
 
 	[Fact]
+	public void PrivateCloudWithAnEmptyURLStillStartsTheSdk()
+	{
+		Feed(SeeA);
+		Camera(b => { b.is_use_cloud = true; b.accessKey = "access"; b.secretKey = "secret"; b.privateCloud = true; });
+		Target("a.jpg");
+		Start();
+		UnityPlayer.Frame();
+		Assert.Equal(new[] { "a.jpg findEvent" }, events);
+	}
+
+	[Fact]
 	public void PrivateCloudHostAndPortAreHandedToTheEngine()
 	{
 		TcpListener server = new TcpListener(IPAddress.Loopback, 0);

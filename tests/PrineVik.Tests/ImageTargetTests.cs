@@ -8,9 +8,10 @@ public class ImageTargetTests : Scene
 	[Fact]
 	public void TargetInViewPlacesTheCameraShowsItsChildrenAndDispatchesFindThenLost()
 	{
-		Feed(Lost, SeeA, Lost);
+		Feed(Lost, SeeA, SeeA.Replace("a.jpg|300|200", "b.jpg|120|80"));
 		Camera();
 		ImageTargetBase a = Target("a.jpg");
+		ImageTargetBase b = Target("b.jpg");
 		Start();
 
 		UnityPlayer.Frame();
@@ -28,7 +29,8 @@ public class ImageTargetTests : Scene
 
 		UnityPlayer.Frame();
 		Assert.False(Shown(a));
-		Assert.Equal(new[] { "a.jpg findEvent", "a.jpg lostEvent" }, events);
+		Assert.Equal((new Vector2(300, 200), new Vector2(120, 80)), (a.Size, b.Size));
+		Assert.Equal(new[] { "a.jpg findEvent", "a.jpg lostEvent", "b.jpg findEvent" }, events);
 	}
 
 	[Fact]

@@ -19,6 +19,22 @@ public class UtilsTests : Scene
 	}
 
 	[Fact]
+	public void LookAtMatrixMapsTheEyeToTheOriginAndTheTargetOntoZ()
+	{
+		Vector3 eye = new Vector3(10, 0, 0);
+		Matrix4x4 view = PrineVikUtils.getLookAtMatrix(eye, Vector3.zero, new Vector3(0, 1, 0));
+
+		AssertNear(Vector3.zero, Place(view, eye));
+		AssertNear(new Vector3(0, 0, 10), Place(view, Vector3.zero));
+	}
+
+	static Vector3 Place(Matrix4x4 view, Vector3 point)
+	{
+		Matrix4x4 m = view * Matrix4x4.TRS(point, Quaternion.identity, Vector3.one);
+		return new Vector3(m.m03, m.m13, m.m23);
+	}
+
+	[Fact]
 	public void MarkerScaleMatchesOnlyWhenFlatterThanTheScreen()
 	{
 		Assert.True(PrineVikUtils.GetMarkerScaleMatch(100, 300));
@@ -37,6 +53,8 @@ public class UtilsTests : Scene
 		Assert.Equal("file://" + assets + "/Assetbundle/iOS/", PrineVikUtils.GetStreamingAssetbuddleResourcePath());
 		UnityPlayer.platform = RuntimePlatform.WindowsEditor;
 		Assert.Equal("file:///" + assets + "/", PrineVikUtils.GetStreamDirForWWW());
+		UnityPlayer.platform = RuntimePlatform.WindowsPlayer;
+		Assert.Equal("file:///" + assets + "/Assetbundle/Windows/", PrineVikUtils.GetStreamingAssetbuddleResourcePath());
 		UnityPlayer.platform = RuntimePlatform.LinuxEditor;
 		Assert.Equal("", PrineVikUtils.GetStreamingAssetbuddleResourcePath());
 	}

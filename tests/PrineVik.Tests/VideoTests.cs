@@ -15,13 +15,9 @@ public class VideoTests : Scene
 	{
 		Feed(Lost, SeeA, SeeA, SeeA, Lost);
 		Camera();
-		ImageTargetBase a = Target("a.jpg");
-		GameObject plane = a.transform.GetChild(0).gameObject;
-		VideoPlayBase video = plane.AddComponent<VideoPlayBase>();
-		video.url = Mp4;
-		video.loop = true;
+		VideoPlayBase video = Video(Target("a.jpg"), Mp4);
+		GameObject plane = video.gameObject;
 		video.scaleMode = VideoPlayBase.ScaleMode.FIT;
-		Listen(video, PrineVikEvent.READY, PrineVikEvent.END);
 		Start();
 
 		UnityPlayer.Frame();
@@ -39,7 +35,39 @@ public class VideoTests : Scene
 		Assert.InRange(video.vPlayer.seek, 0, 0.5f);
 		UnityPlayer.Frame();
 		Assert.False(video.vPlayer.isPlaying);
-		Assert.Equal(new[] { "a.jpg findEvent", "Cube readyEvent", "Cube endEvent", "a.jpg lostEvent" }, events);
+		Assert.Equal(new[] { "a.jpg findEvent", "a.jpg video readyEvent", "a.jpg video endEvent", "a.jpg lostEvent" }, events);
+	}
+
+	[Fact]
+	public void OnlyTheFoundTargetsPlayerActsOnTheEngineVideo()
+	{
+		string seeB = SeeA.Replace("a.jpg", "b.jpg");
+		Feed(Lost, SeeA, SeeA, seeB, seeB, seeB, seeB);
+		Camera();
+		string otherMp4 = System.IO.Path.Combine(dir, "b.mp4");
+		System.IO.File.Copy(Mp4, otherMp4);
+		Video(Target("a.jpg"), Mp4);
+		Video(Target("b.jpg"), otherMp4);
+		Start();
+
+		for (int i = 0; i < 6; i++)
+			UnityPlayer.Frame();
+		Thread.Sleep(1100);
+		UnityPlayer.Frame();
+
+		Assert.Equal(new[] { "a.jpg findEvent", "a.jpg video readyEvent", "a.jpg lostEvent", "b.jpg findEvent", "b.jpg video readyEvent", "b.jpg video endEvent" },
+			events);
+	}
+
+	VideoPlayBase Video(ImageTargetBase target, string url)
+	{
+		GameObject plane = target.transform.GetChild(0).gameObject;
+		plane.name = target.name + " video";
+		VideoPlayBase video = plane.AddComponent<VideoPlayBase>();
+		video.url = url;
+		video.loop = true;
+		Listen(video, PrineVikEvent.READY, PrineVikEvent.END);
+		return video;
 	}
 
 	[Fact]
