@@ -476,7 +476,7 @@ public class PrineVik
         }
 
 
-        string tListStr = System.Text.Encoding.UTF8.GetString(markerNameBuffer);
+        string tListStr = System.Text.Encoding.UTF8.GetString(markerNameBuffer).Split('\0')[0];
 
         //Split markerlist string
         string[] tList = tListStr.Split(',');
@@ -772,7 +772,8 @@ public class PrineVik
                         int targetWidth = -1;
                         int targetHeight = -1;
                         int.TryParse(tListStrArr[1], out targetWidth);
-                        int.TryParse(tListStrArr[2], out targetHeight);
+                        if (tListStrArr.Length > 2)
+                            int.TryParse(tListStrArr[2], out targetHeight);
                         if (string.Equals(m.Key.Trim(), markerTargetName.Trim()))
                         {
                             m.Value.marker.Size = new Vector2(targetWidth, targetHeight);

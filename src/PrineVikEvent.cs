@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine.Events;
 
 public class PrineVikEvent
@@ -28,17 +29,17 @@ public class PrineVikEvent
 [System.Serializable]
 public class DynamicUnityEvent : UnityEvent<PrineVikEvent>
 {
-    int count = 0;
+    List<UnityAction<PrineVikEvent>> listeners = new List<UnityAction<PrineVikEvent>>();
     public void AddEventListener(UnityAction<PrineVikEvent> listener)
     {
         AddListener(listener);
-        count++;
+        listeners.Add(listener);
     }
 
     public int RemoveEventListener(UnityAction<PrineVikEvent> listener)
     {
         RemoveListener(listener);
-        count--;
-        return count;
+        listeners.RemoveAll(l => l == listener);
+        return listeners.Count;
     }
 }

@@ -108,7 +108,7 @@ namespace UnityEngine
 
 			GameObject skyBackoObject = GameObject.CreatePrimitive(PrimitiveType.Sphere);//构造一个大的背景（luma模拟一个天空盒）
 			MeshRenderer skyBackRenderer = skyBackoObject.GetComponent<MeshRenderer>();
-			skyBackRenderer.sharedMaterial = bgMaterial;
+			skyBackRenderer.sharedMaterial = new Material(bgMaterial);
 			skyBackRenderer.sharedMaterial.renderQueue = skyBackRenderer.sharedMaterial.renderQueue - 1;//确保渲染顺序低于 forwardQuad
 			skyBackRenderer.hideFlags = HideFlags.DontSave;
 			skyBackRenderer.transform.localScale = new Vector3(10.0f, -10.0f, 10.0f);

@@ -35,6 +35,7 @@ namespace UnityEngine
 			capturCamera.targetTexture = null;
 			RenderTexture.active = null;
 			Object.DestroyImmediate(renderTexture);
+			Object.DestroyImmediate(image);
 
 			// call native to save screenshot in file path
 			PrineVik.GetInstance().helper.SaveScreenshot(imagePath); // save only

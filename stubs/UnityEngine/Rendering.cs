@@ -59,6 +59,11 @@ namespace UnityEngine
 		public int renderQueue { get; set; } = 2000;
 
 		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) : this(source.shader)
+		{
+			renderQueue = source.renderQueue;
+			properties = new Dictionary<string, object>(source.properties);
+		}
 
 		public Texture mainTexture
 		{

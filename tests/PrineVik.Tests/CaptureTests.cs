@@ -29,6 +29,8 @@ public class CaptureTests : Scene
 		Start();
 		Light light = Object.FindObjectOfType<Light>();
 		ReflectionProbe probe = Object.FindObjectOfType<ReflectionProbe>();
+		Transform render = System.Array.Find(Object.FindObjectsOfType<Transform>(), t => t.name == "CustomRenderObj");
+		Material quad = render.GetChild(1).GetComponent<MeshRenderer>().sharedMaterial, sky = render.GetChild(2).GetComponent<MeshRenderer>().sharedMaterial;
 
 		UnityPlayer.Frame();
 		Assert.Equal((LightType.Directional, 1f), (light.type, light.intensity));
@@ -38,5 +40,6 @@ public class CaptureTests : Scene
 		Assert.Equal(1.2f, light.intensity, 5);
 		Assert.IsType<Cubemap>(probe.customBakedTexture);
 		Assert.Null(RenderSettings.skybox);
+		Assert.Equal(quad.renderQueue - 1, sky.renderQueue);
 	}
 }

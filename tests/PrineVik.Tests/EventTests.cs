@@ -16,6 +16,7 @@ public class EventTests : Scene
 		source.DispatchEvent(PrineVikEvent.COMPLETE, 42);
 		source.DispatchEvent(PrineVikEvent.ERROR, 1);
 		source.RemoveEventListener(PrineVikEvent.COMPLETE, listener);
+		source.RemoveEventListener(PrineVikEvent.COMPLETE, listener);
 		source.DispatchEvent(PrineVikEvent.COMPLETE);
 
 		PrineVikEvent evt = Assert.Single(first);
