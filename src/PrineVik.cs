@@ -188,7 +188,7 @@ public class PrineVik
         helper.GetFOV(Screen.width, Screen.height, ref fov, ref fovX, ref fovY);
 
 
-        Camera.main.fieldOfView = fov * 180 / 3.1415926535f;
+        Camera.main.fieldOfView = fov * 180 / Mathf.PI;
 
         if (Application.isEditor)
         {
@@ -427,7 +427,7 @@ public class PrineVik
 
         this.isTracking = false;
 
-        Camera.main.fieldOfView = fov * 180 / 3.1415926535f;
+        Camera.main.fieldOfView = fov * 180 / Mathf.PI;
 
 
         backGround.transform.localPosition = new Vector3(0, 0, Camera.main.farClipPlane - 10);
@@ -567,7 +567,7 @@ public class PrineVik
 
 
 
-        if (markerType == (int)MarkerType.BinaryType)
+        if (markerType == (int)PrineVikBase.EMarkerType.Markerless)
         {
 
             if (isTracking == 1)
@@ -623,10 +623,10 @@ public class PrineVik
             arbase.UpdateTracking(isTracking);
 
         }
-        // end of binary type marker tracking.
+        // end of markerless tracking.
 
 
-        else if (markerType == 2)
+        else if (markerType == (int)PrineVikBase.EMarkerType.ImageExtension)
         {
 
             foreach (KeyValuePair<string, MarkerMap> m in mMarkers)
@@ -732,7 +732,7 @@ public class PrineVik
 
 
         }
-        else if (markerType == 0)
+        else if (markerType == (int)PrineVikBase.EMarkerType.Image)
         {
             Quaternion q1 = new Quaternion();
             q1.eulerAngles = new Vector3(-90, 0, 0);

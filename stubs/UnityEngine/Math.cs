@@ -7,6 +7,7 @@ namespace UnityEngine
 {
 	public static class Mathf
 	{
+		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = (float)(Math.PI / 180.0);
 		public static float Tan(float f) { return (float)Math.Tan(f); }
 	}
