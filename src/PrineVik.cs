@@ -71,8 +71,8 @@ public class PrineVik
 
     // Delegate declaration (Required)
     [UnmanagedFunctionPointerAttribute(CallingConvention.Cdecl)]
-    public delegate void MyDelegate(string str);
-    static void CallBackFunction(string str)
+    public delegate void DebugLogDelegate(string str);
+    static void OnDebugLog(string str)
     {
     }
 
@@ -193,7 +193,7 @@ public class PrineVik
         if (Application.isEditor)
         {
             //callback
-            IntPtr CallBack = Marshal.GetFunctionPointerForDelegate(new MyDelegate(CallBackFunction));
+            IntPtr CallBack = Marshal.GetFunctionPointerForDelegate(new DebugLogDelegate(OnDebugLog));
             (helper as PrineVikDefaultHelper).SetDebugLog(CallBack);
         }
 
@@ -510,24 +510,24 @@ public class PrineVik
                 backGround.transform.localScale = new Vector3(-bgscale.x, -bgscale.y, 1);
             }
 
-            int isFont = -1;
+            int frontSign = -1;
 
             if (isFrontCamera)
             {
-                isFont = 1;
+                frontSign = 1;
 
             }
 
-            backGround.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 90 * isFont));
+            backGround.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 90 * frontSign));
 
             Quaternion q = new Quaternion();
             if (imageDetecting == 0)
             {
-                q.eulerAngles = new Vector3(0, 0, 90 * isFont);
+                q.eulerAngles = new Vector3(0, 0, 90 * frontSign);
             }
             else
             {
-                q.eulerAngles = new Vector3(0, 0, -90 * isFont);
+                q.eulerAngles = new Vector3(0, 0, -90 * frontSign);
             }
 
 
@@ -746,7 +746,7 @@ public class PrineVik
             }
 
             bool isInitTransform = false;
-            Matrix4x4 gocm2 = Matrix4x4.identity;
+            Matrix4x4 firstMarkerPose = Matrix4x4.identity;
 
             foreach (KeyValuePair<string, MarkerMap> m in mMarkers)
             {
@@ -789,7 +789,7 @@ public class PrineVik
                                     isInitTransform = true;
 
                                     unityPose = TransAdjust * imageSpace * unityPose * poseOffset;
-                                    gocm2 = unityPose;
+                                    firstMarkerPose = unityPose;
 
                                     Matrix4x4 mr = unityPose.inverse;
                                     Vector3 position = PrineVikUtils.GetPosition(mr);
@@ -811,7 +811,7 @@ public class PrineVik
 
                                    
                                     unityPose = TransAdjust * imageSpace * unityPose * poseOffset;
-                                    unityPose = gocm2.inverse * unityPose;
+                                    unityPose = firstMarkerPose.inverse * unityPose;
 
 
                                     Vector3 position = PrineVikUtils.GetPosition(unityPose);
@@ -952,24 +952,24 @@ public class PrineVik
 
     }
 
-    public void setUser(string accessKey, string sercetKey, bool useCloud, Uri uri)
+    public void setUser(string accessKey, string secretKey, bool useCloud, Uri uri)
     {
 
 
         if (useCloud && uri != null)
         {
-            helper.SetUser(accessKey, sercetKey, 1 ,1, uri.Host, uri.Port, uri.AbsolutePath);
+            helper.SetUser(accessKey, secretKey, 1 ,1, uri.Host, uri.Port, uri.AbsolutePath);
         }
         else
         {
-            helper.SetUser(accessKey, sercetKey, useCloud? 1:0, 0, "", 0, "");
+            helper.SetUser(accessKey, secretKey, useCloud? 1:0, 0, "", 0, "");
         }
 
     
 
     }
 
-    void useExentsionTracking(bool use)
+    void useExtensionTracking(bool use)
     {
         helper.EnabledExtensionTracking(use);
     }

@@ -86,7 +86,7 @@ public class PrineVikDefaultHelper : IPrineVikHelper
 
     [DllImport(dllName)]
     private static extern IntPtr _getNewCloudTarget(ref int newTarget, ref int width, ref int height, ref int size, ref int imgType,
-                                                    Byte[] urls, Byte[] names, Byte[] matadata);
+                                                    Byte[] urls, Byte[] names, Byte[] metadata);
 
     [DllImport(dllName)]
     private static extern void _setUser(string accessKey, string secretKey, int useCloud, int privacy, string ip, int port, string api);
@@ -228,11 +228,11 @@ public class PrineVikDefaultHelper : IPrineVikHelper
         return status[0];
     }
 
-    public Byte[] GetNewCloudTarget(ref int newTarget, Byte[] urls, Byte[] names, Byte[] matadata, ref int width, ref int height)
+    public Byte[] GetNewCloudTarget(ref int newTarget, Byte[] urls, Byte[] names, Byte[] metadata, ref int width, ref int height)
     {
         int len = 0;
         int type = 0;
-        IntPtr ip = _getNewCloudTarget(ref newTarget, ref width, ref height, ref len, ref type, urls, names, matadata);
+        IntPtr ip = _getNewCloudTarget(ref newTarget, ref width, ref height, ref len, ref type, urls, names, metadata);
         if (len > 0)
         {
             Byte[] data = new Byte[len];

@@ -36,7 +36,7 @@ public interface IPrineVikHelper
 
     int GetTrackingStatus();
 
-    byte[] GetNewCloudTarget(ref int newTarget, byte[] urls, byte[] names, byte[] matadata, ref int width, ref int height);
+    byte[] GetNewCloudTarget(ref int newTarget, byte[] urls, byte[] names, byte[] metadata, ref int width, ref int height);
 
     void SetUser(string accessKey,string secretKey,int useCloud,int privacy,string ip,int port,string api);
 
