@@ -36,9 +36,9 @@ namespace UnityEngine
 			if (probe == null)
 			{
 				//反射探针的参数要调适
-				GameObject probObject = new GameObject("AREnvironmentProbe", typeof(ReflectionProbe));
+				GameObject probeObject = new GameObject("AREnvironmentProbe", typeof(ReflectionProbe));
 				
-				this.probe = probObject.GetComponent<ReflectionProbe>();
+				this.probe = probeObject.GetComponent<ReflectionProbe>();
 				this.probe.mode = ReflectionProbeMode.Custom;
 				this.probe.size = Vector3.one * 10000;
 				this.probe.boxProjection = false;//禁用这项会产生明显的偏差
@@ -106,16 +106,16 @@ namespace UnityEngine
 			//保持图像不会变形
 			forwardQuadRenderer.transform.localScale = new Vector3(1.0f, -((float)bgTexture1.height / (float)bgTexture1.width), 1.0f);
 
-			GameObject skyBackoObject = GameObject.CreatePrimitive(PrimitiveType.Sphere);//构造一个大的背景（luma模拟一个天空盒）
-			MeshRenderer skyBackRenderer = skyBackoObject.GetComponent<MeshRenderer>();
+			GameObject skyBackObject = GameObject.CreatePrimitive(PrimitiveType.Sphere);//构造一个大的背景（luma模拟一个天空盒）
+			MeshRenderer skyBackRenderer = skyBackObject.GetComponent<MeshRenderer>();
 			skyBackRenderer.sharedMaterial = new Material(bgMaterial);
 			skyBackRenderer.sharedMaterial.renderQueue = skyBackRenderer.sharedMaterial.renderQueue - 1;//确保渲染顺序低于 forwardQuad
 			skyBackRenderer.hideFlags = HideFlags.DontSave;
 			skyBackRenderer.transform.localScale = new Vector3(10.0f, -10.0f, 10.0f);
-			skyBackoObject.layer = cubemapLayer;
-			skyBackoObject.transform.SetParent(customRenderObj.transform);
+			skyBackObject.layer = cubemapLayer;
+			skyBackObject.transform.SetParent(customRenderObj.transform);
 
-			childList = new GameObject[3] { cubemapCamObject, forwardQuadObject, skyBackoObject };
+			childList = new GameObject[3] { cubemapCamObject, forwardQuadObject, skyBackObject };
 			SetEnable(false);
 		}
 
@@ -131,9 +131,9 @@ namespace UnityEngine
 			if (!PrineVik.GetInstance().ARTracking)
 				return;
 
-			float baseIntensityShere = 0;
-			PrineVik.GetInstance().helper.GetEnvironmentalLight(ref baseIntensityShere);
-			directionalLight.intensity = baseIntensityShere + baseIntensityLight;
+			float lightEstimate = 0;
+			PrineVik.GetInstance().helper.GetEnvironmentalLight(ref lightEstimate);
+			directionalLight.intensity = lightEstimate + baseIntensityLight;
 
 			ToDraw();
 		}

@@ -25,7 +25,7 @@ namespace UnityEngine
 		{
 			if (!string.IsNullOrEmpty(cloudData.url) && !string.IsNullOrEmpty(cloudData.name))
 			{
-				StartCoroutine(LoadAssetsbundleObject(cloudData.url, cloudData.name));
+				StartCoroutine(LoadAssetBundleObject(cloudData.url, cloudData.name));
 			}
 			else if (!string.IsNullOrEmpty(cloudData.metadata) && !PrineVik.GetInstance().isMarkerExist(cloudData.name))
 			{
@@ -65,15 +65,15 @@ namespace UnityEngine
 			video.GetComponent<Renderer>().material = (Material)Resources.Load("videoplay_material", typeof(Material));
 
 
-			float wDIVh = (float)markerHeight / (float)markerWidth;
+			float hDIVw = (float)markerHeight / (float)markerWidth;
 
-			if (wDIVh < 1)
+			if (hDIVw < 1)
 			{
-				video.transform.localScale = new Vector3(1 / wDIVh / 10f, 0.1f, 0.1f);
+				video.transform.localScale = new Vector3(1 / hDIVw / 10f, 0.1f, 0.1f);
 			}
 			else
 			{
-				video.transform.localScale = new Vector3(0.1f, 0.1f, wDIVh / 10);
+				video.transform.localScale = new Vector3(0.1f, 0.1f, hDIVw / 10);
 			}
 
 
@@ -82,7 +82,7 @@ namespace UnityEngine
 
 			PrineVik.GetInstance().addCloudTarget(videoTarget, target);
 
-			// dispath event
+			// dispatch event
 			DispatchEvent(PrineVikEvent.COMPLETE, target);
 
 			// add information
@@ -100,7 +100,7 @@ namespace UnityEngine
 			return imageTarget;
 		}
 
-		IEnumerator LoadAssetsbundleObject(string path, string name)
+		IEnumerator LoadAssetBundleObject(string path, string name)
 		{
 			WWW bundle = new WWW(path);
 			int progress = 0;

@@ -11,15 +11,15 @@ namespace UnityEngine
 			int captureWidth = Screen.width;
 			int captureHeight = Screen.height;
 
-			Camera capturCamera = GetComponent<Camera>();
+			Camera captureCamera = GetComponent<Camera>();
 
 			RenderTexture renderTexture = new RenderTexture(captureWidth, captureHeight, 24);
-			capturCamera.targetTexture = renderTexture;
+			captureCamera.targetTexture = renderTexture;
 
 			Texture2D image = new Texture2D(captureWidth, captureHeight, TextureFormat.RGB24, false);
-			RenderTexture.active = capturCamera.targetTexture;
+			RenderTexture.active = captureCamera.targetTexture;
 
-			capturCamera.Render();
+			captureCamera.Render();
 			image.ReadPixels(new Rect(0, 0, captureWidth, captureHeight), 0, 0);
 			image.Apply();
 			byte[] fileData = image.EncodeToPNG();
@@ -32,7 +32,7 @@ namespace UnityEngine
 			File.WriteAllBytes(imagePath, fileData);
 
 			// clear render and texture
-			capturCamera.targetTexture = null;
+			captureCamera.targetTexture = null;
 			RenderTexture.active = null;
 			Object.DestroyImmediate(renderTexture);
 			Object.DestroyImmediate(image);

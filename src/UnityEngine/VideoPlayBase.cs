@@ -130,7 +130,7 @@ namespace UnityEngine
 				shaderMaterial.SetInt("_FillMode", 1);
 
 				float ratio = (float)vW / ((float)vH * oX / oZ);
-				float ratioRortwO = (float)vH / ((float)vW * oZ / oX);
+				float inverseRatio = (float)vH / ((float)vW * oZ / oX);
 				if (ratio < 1.0f)
 				{
 					shaderMaterial.SetFloat("_ScaleX", ratio);
@@ -139,7 +139,7 @@ namespace UnityEngine
 				else
 				{
 					shaderMaterial.SetFloat("_ScaleX", 1);
-					shaderMaterial.SetFloat("_ScaleY", ratioRortwO);
+					shaderMaterial.SetFloat("_ScaleY", inverseRatio);
 				}
 			}
 			else if (scaleMode == ScaleMode.FIT_WIDTH)
