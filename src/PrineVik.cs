@@ -465,7 +465,7 @@ public class PrineVik
             Color32[] pixelBuffer = new Color32[externalTexture.width * externalTexture.height];
 
 
-            var pixelBufferHandle = System.Runtime.InteropServices.GCHandle.Alloc(pixelBuffer, System.Runtime.InteropServices.GCHandleType.Pinned);
+            var pixelBufferHandle = GCHandle.Alloc(pixelBuffer, GCHandleType.Pinned);
             helper.GetMatchResult(pixelBufferHandle.AddrOfPinnedObject(), ref width, ref height, ref imageDetecting, vmMatrixData, markerNameBuffer, ref isTracking, rowStartPositions);
 
             bgTexture1.SetPixels32(pixelBuffer);
@@ -829,12 +829,7 @@ public class PrineVik
                                 float scaleZ = 1;
 
                                 if (isFrontCamera)
-                                {
-                                    if (imageDetecting == 0 || imageDetecting == 2)
-                                        scaleZ *= -1f;
-                                    else
-                                        scaleZ *= -1f;
-                                }
+                                    scaleZ *= -1f;
 
                                 if (isCameraMirror)
                                     scaleX *= -1f;
@@ -873,12 +868,7 @@ public class PrineVik
 
 
         if (isFrontCamera)
-        {
-            if (imageDetecting == 0 || imageDetecting == 2)
-                cameraScaleX *= -1;
-            else
-                cameraScaleX *= -1;
-        }
+            cameraScaleX *= -1;
 
 
 
@@ -998,7 +988,7 @@ public class PrineVik
         string path = marker.GetPath();
 		if (System.IO.Path.GetExtension(path) == ".jpg")
         {
-            helper.AddImageTarget(marker.GetPath(), (int)marker.storageType, marker.GetWidth());
+            helper.AddImageTarget(path, (int)marker.storageType, marker.GetWidth());
         }
 		else
 		{
@@ -1008,14 +998,13 @@ public class PrineVik
 
 
 
-        string key = marker.GetPath();
         // 避免target名稱都一樣
-        if (!isMarkerExist(key))
+        if (!isMarkerExist(path))
         {
             MarkerMap map = new MarkerMap();
             map.gameObject = ownerObject;
             map.marker = marker;
-            mMarkers.Add(key, map);
+            mMarkers.Add(path, map);
         }
 
     }

@@ -164,7 +164,7 @@ public static partial class PrineVikUtils
     }
     public static bool GetMarkerScaleMatch(int markerHeight,int markerWidth)
     {
-        float markerScale = (float)markerHeight/(float)markerWidth;
+        float markerScale = (float)markerHeight/markerWidth;
         float hideHeight = 640;
         float hideWidth = 360;
         float hideScale = 0;

@@ -104,7 +104,7 @@ namespace UnityEngine
 			forwardQuadObject.layer = cubemapLayer;
 			forwardQuadObject.transform.SetParent(customRenderObj.transform);
 			//保持图像不会变形
-			forwardQuadRenderer.transform.localScale = new Vector3(1.0f, -((float)bgTexture1.height / (float)bgTexture1.width), 1.0f);
+			forwardQuadRenderer.transform.localScale = new Vector3(1.0f, -((float)bgTexture1.height / bgTexture1.width), 1.0f);
 
 			GameObject skyBackObject = GameObject.CreatePrimitive(PrimitiveType.Sphere);//构造一个大的背景（luma模拟一个天空盒）
 			MeshRenderer skyBackRenderer = skyBackObject.GetComponent<MeshRenderer>();

@@ -65,7 +65,7 @@ namespace UnityEngine
 			video.GetComponent<Renderer>().material = (Material)Resources.Load("videoplay_material", typeof(Material));
 
 
-			float hDIVw = (float)markerHeight / (float)markerWidth;
+			float hDIVw = (float)markerHeight / markerWidth;
 
 			if (hDIVw < 1)
 			{

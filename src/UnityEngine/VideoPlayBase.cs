@@ -129,8 +129,8 @@ namespace UnityEngine
 			{
 				shaderMaterial.SetInt("_FillMode", 1);
 
-				float ratio = (float)vW / ((float)vH * oX / oZ);
-				float inverseRatio = (float)vH / ((float)vW * oZ / oX);
+				float ratio = (float)vW / (vH * oX / oZ);
+				float inverseRatio = (float)vH / (vW * oZ / oX);
 				if (ratio < 1.0f)
 				{
 					shaderMaterial.SetFloat("_ScaleX", ratio);
@@ -146,7 +146,7 @@ namespace UnityEngine
 			{
 				shaderMaterial.SetInt("_FillMode", 2);
 
-				float ratio2 = (float)vH / ((float)vW * oZ / oX);
+				float ratio2 = (float)vH / (vW * oZ / oX);
 				shaderMaterial.SetFloat("_ScaleX", 1);
 				shaderMaterial.SetFloat("_ScaleY", ratio2);
 			}
@@ -154,7 +154,7 @@ namespace UnityEngine
 			{
 				shaderMaterial.SetInt("_FillMode", 3);
 
-				float ratio2 = (float)vW / ((float)vH * oX / oZ);
+				float ratio2 = (float)vW / (vH * oX / oZ);
 				shaderMaterial.SetFloat("_ScaleX", ratio2);
 				shaderMaterial.SetFloat("_ScaleY", 1);
 			}
